@@ -14,6 +14,7 @@ namespace KactusDiscovery
         public ServiceWrapper(string server, string service)
         {
             var _factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + server + "/" + service));
+            KnownTypesBehavior.Apply(_factory.Endpoint.Contract);
             Channel = _factory.CreateChannel();
         }
     }
