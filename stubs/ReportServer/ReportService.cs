@@ -11,9 +11,10 @@ using ReportClient.ServiceReference;
 namespace ReportServer
 {
     /// <summary>
-    /// One instance per session; the session's login is kept in the instance.
+    /// One instance per session; the session's login is kept in the instance. Mono sends a
+    /// FaultException's text only when exception details are included in faults.
     /// </summary>
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class ReportService : IReportService
     {
         /// <summary>
