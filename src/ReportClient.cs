@@ -70,11 +70,10 @@ namespace ReportClient
                 var _result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return _result != null ? _result : DBNull.Value;
             }
-            catch (TimeoutException)
+            catch (TimeoutException timeEx)
             {
                 InicializaServer();
-                var _result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return _result != null ? _result : DBNull.Value;
+                throw new COMException(timeEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -462,12 +461,10 @@ namespace ReportClient
                 pDataOUT = _pDataOut;
                 return _i;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                int _i = com.EjecutarSQL((object[])pDataIN, out object[] _pDataOut, out pStError);
-                pDataOUT = _pDataOut;
-                return _i;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -485,7 +482,7 @@ namespace ReportClient
         {
             Set_Appserver(g_valueA, g_valueB);
             // This ProgramLogin call returns 0 instead of throwing when the transport fails again,
-            // so the caller still goes on to its single retry on the new channel.
+            // so the caller still goes on to its single retry, or after a timeout to its error.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -498,12 +495,14 @@ namespace ReportClient
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         /// <summary>
         /// The two values are kept so InicializaServer can build an identical channel later. Each
-        /// call replaces the channel without closing the previous one.
+        /// call aborts the previous channel and replaces it.
         /// </summary>
         public void Set_Appserver(String valueA, String valueB)
         {
             this.g_valueA = valueA;
             this.g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IReportService>(valueA, valueB).Channel;
         }
 

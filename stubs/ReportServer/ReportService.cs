@@ -21,6 +21,10 @@ namespace ReportServer
         /// One line for each call received, with the operation and its arguments.
         /// </summary>
         public static readonly List<string> Received = new List<string>();
+        /// <summary>
+        /// How long each call waits once it is recorded; a test sets it to make the client time out.
+        /// </summary>
+        public static TimeSpan Delay = TimeSpan.Zero;
         static string[] providers = new string[0];
         object[] login;
 
@@ -58,6 +62,7 @@ namespace ReportServer
             Console.WriteLine(_line);
             lock (Received)
                 Received.Add(_line);
+            Thread.Sleep(Delay);
             if (operation != "ProgramLogin" && login == null)
                 throw new FaultException("A login is needed before " + operation);
             if (provider != null && !providers.Contains(provider))

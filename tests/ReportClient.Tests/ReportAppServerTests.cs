@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using ReportServer;
@@ -30,6 +31,7 @@ namespace ReportClient.Tests
             _listener.Stop();
             lock (ReportService.Received)
                 ReportService.Received.Clear();
+            ReportService.Delay = TimeSpan.Zero;
             host = ReportService.Open(Address, "Empleados", "Nomina");
         }
 
@@ -54,6 +56,16 @@ namespace ReportClient.Tests
         {
             host.Close();
             host = ReportService.Open(Address, "Empleados", "Nomina");
+        }
+
+        /// <summary>
+        /// Makes the client's channel time out after half a second and the service take longer.
+        /// </summary>
+        void Slow()
+        {
+            var _channel = typeof(ReportAppServer).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+            ((IContextChannel)_channel).OperationTimeout = TimeSpan.FromMilliseconds(500);
+            ReportService.Delay = TimeSpan.FromSeconds(1.5);
         }
 
         object GetRecords(string provider)
@@ -228,9 +240,23 @@ namespace ReportClient.Tests
             Login("admin");
             Drop();
             Assert.Equal("Empleados", ((object[])GetRecords("Empleados"))[0]);
-            Drop();
-            Assert.Equal(1, client.EjecutarSQL(new object[] { "select 1" }, out object _dataOut, out string _));
+            Assert.Equal(2, Count("ProgramLogin"));
+        }
+
+        [Fact]
+        public void CallsThatTimeOutRaiseAndAreNotSentAgain()
+        {
+            Login("admin");
+            Slow();
+            Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "update" }, out object _, out string _));
+            Slow();
+            object _ownerData = null;
+            Assert.Throws<COMException>(() => client.AS_ApplyUpdates("Nomina", new object[] { 1 }, 0, out int _, ref _ownerData));
+            ReportService.Delay = TimeSpan.Zero;
+            Assert.Equal(1, Count("EjecutarSQL"));
+            Assert.Equal(1, Count("AS_ApplyUpdates"));
             Assert.Equal(3, Count("ProgramLogin"));
+            Assert.Equal(1, client.EjecutarSQL(new object[] { "select 1" }, out object _dataOut, out string _));
         }
 
         [Fact]
