@@ -17,7 +17,7 @@ namespace ReportClient
     [Guid("C1E02F2B-BE98-42A6-902C-80D99F7D8ECA")]
     public interface IReportAppServer
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string service);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -48,8 +48,8 @@ namespace ReportClient
         Object g_data_in;
         Object g_data_out;
         string g_Txterror;
-        String g_valueA;
-        String g_valueB;
+        String g_server;
+        String g_service;
 
         public Object AS_ApplyUpdates(String ProviderName, Object Delta, Int32 MaxErrors, out Int32 ErrorCount, ref Object OwnerData)
         {
@@ -480,7 +480,7 @@ namespace ReportClient
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             // This ProgramLogin call returns 0 instead of throwing when the transport fails again,
             // so the caller still goes on to its single retry, or after a timeout to its error.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -497,13 +497,13 @@ namespace ReportClient
         /// The two values are kept so InicializaServer can build an identical channel later. Each
         /// call aborts the previous channel and replaces it.
         /// </summary>
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String server, String service)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_server = server;
+            this.g_service = service;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<IReportService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IReportService>(server, service).Channel;
         }
 
         /// <summary>
