@@ -73,7 +73,7 @@ namespace ReportClient
             catch (TimeoutException timeEx)
             {
                 InicializaServer();
-                throw new COMException(timeEx.GetType().FullName + Message);
+                throw new COMException(timeEx.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -145,7 +145,7 @@ namespace ReportClient
             }
             catch (TimeoutException timeEx)
             {
-                throw new COMException(timeEx.GetType().FullName + Message);
+                throw new COMException(timeEx.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -170,7 +170,7 @@ namespace ReportClient
             }
             catch (TimeoutException timeEx)
             {
-                throw new COMException(timeEx.GetType().FullName + Message);
+                throw new COMException(timeEx.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -195,7 +195,7 @@ namespace ReportClient
             }
             catch (TimeoutException timeEx)
             {
-                throw new COMException(timeEx.GetType().FullName + Message);
+                throw new COMException(timeEx.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -220,7 +220,7 @@ namespace ReportClient
             }
             catch (TimeoutException timeEx)
             {
-                throw new COMException(timeEx.GetType().FullName + Message);
+                throw new COMException(timeEx.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -247,7 +247,7 @@ namespace ReportClient
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -305,11 +305,11 @@ namespace ReportClient
             }
             catch (CommunicationException faultEx)
             {
-                throw new COMException(faultEx.GetType().FullName + Message);
+                throw new COMException(faultEx.GetType().FullName + InactivityMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -332,11 +332,11 @@ namespace ReportClient
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -356,11 +356,11 @@ namespace ReportClient
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -381,11 +381,11 @@ namespace ReportClient
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -406,11 +406,11 @@ namespace ReportClient
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -430,11 +430,11 @@ namespace ReportClient
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -464,7 +464,7 @@ namespace ReportClient
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -492,7 +492,7 @@ namespace ReportClient
         /// The fixed text used in place of the exception message for timeouts and for transport
         /// failures that are not retried.
         /// </summary>
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         /// <summary>
         /// The two values are kept so InicializaServer can build an identical channel later. Each
         /// call aborts the previous channel and replaces it.
