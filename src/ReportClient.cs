@@ -241,9 +241,9 @@ namespace ReportClient
             {
                 throw new COMException(faultEx.Message);
             }
-            catch (CommunicationException faultEx)
+            catch (CommunicationException ex)
             {
-                throw new COMException(faultEx.Message);
+                throw new COMException(ex.Message);
             }
             catch (TimeoutException ex)
             {
@@ -270,10 +270,10 @@ namespace ReportClient
             {
                 throw new COMException(faultEx.Message);
             }
-            catch (CommunicationException faultEx)
+            catch (CommunicationException ex)
             {                
                 p_data_out = 0;
-                p_txtError = faultEx.Message;
+                p_txtError = ex.Message;
                 return 0; 
             }
             catch (TimeoutException ex)
@@ -303,9 +303,9 @@ namespace ReportClient
             {
                 throw new COMException(faultEx.Message);
             }
-            catch (CommunicationException faultEx)
+            catch (CommunicationException ex)
             {
-                throw new COMException(faultEx.GetType().FullName + InactivityMessage);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (TimeoutException ex)
             {
