@@ -36,7 +36,7 @@ namespace ReportClient
     /// </summary>
     [ClassInterface(ClassInterfaceType.AutoDual)]
     [Guid("3AE9E5E5-59E6-43D8-B789-625074CBD5A7")]
-    [System.Runtime.InteropServices.ComVisible(true)]
+    [ComVisible(true)]
     [ProgId("KNmRprptBD.KNmRprpt")]
     public class ReportAppServer : IReportAppServer, IAppServer, IDisposable
     {
@@ -90,7 +90,7 @@ namespace ReportClient
                 CommandText = "";
             if (Params is DBNull)
                 Params = "";
-            var _paramList = (Params is object[] && !(Params is DBNull)) ? Params as object[] : new object[] { Params };
+            var _paramList = Params is object[] ? Params as object[] : new object[] { Params };
             try
             {
                 var _result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _paramList, ref OwnerData);
@@ -397,8 +397,7 @@ namespace ReportClient
         {
             try
             {
-                int _i = com.GenerarRMT((object[])pDataIN);
-                return _i;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException faultEx)
             {
